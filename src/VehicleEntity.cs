@@ -30,7 +30,7 @@ public class VehicleEntity : Entity
     protected override void Start()
     {
         base.Start();
-        if (ramWeapon.type == Weapon.Type.None)
+        if (ramWeapon.type == WeaponType.None)
         {
             Debug.LogError("No ram weapontype on vehicle!");
         }
@@ -434,7 +434,7 @@ public class VehicleEntity : Entity
     public bool IsWeaponReady(VehicleSide side)
     {
         var curWep = mountedWeapons[(int)side];
-        if (curWep.type != Weapon.Type.None && curWep.IsReady())
+        if (curWep.type != WeaponType.None && curWep.IsReady())
         {
             return true;
         }
@@ -450,7 +450,7 @@ public class VehicleEntity : Entity
         }
 
         Weapon curWep = mountedWeapons[dir];
-        if (curWep.type == Weapon.Type.None)
+        if (curWep.type == WeaponType.None)
         {
             return false;
         }
@@ -472,7 +472,7 @@ public class VehicleEntity : Entity
     {
         int dir = (int)GetSide(targetEnt);
         Weapon curWep = mountedWeapons[dir];
-        if (curWep.type == Weapon.Type.None)
+        if (curWep.type == WeaponType.None)
         {
             return false;
         }

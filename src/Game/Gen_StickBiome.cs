@@ -1,4 +1,5 @@
 using UnityEngine;
+using ProD;
 
 namespace Game
 {
@@ -14,7 +15,12 @@ namespace Game
         static int repeat_0 = 160;                         
 
         static void PrepareMap(){
-            
+            Methods.grid = new int[World.sizeX, World.sizeY];
+            for( int x = 0; x < World.sizeX; x++ ){
+                for( int y = 0; y < World.sizeY; y++ ){
+                    Methods.grid[x, y] = type_Abyss;
+                }
+            }
         }
 
         public static void Generate(){

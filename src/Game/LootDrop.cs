@@ -5,6 +5,7 @@
  * weapon from ChallengeManager can also drop, depending on chance.
  */
 using UnityEngine;
+using ProD;
 
 namespace Game {
 	public class LootDrop : MonoBehaviour {

@@ -29,7 +29,7 @@ namespace Game
             }
 
             hoveredTile = null;
-            UIManager.instance.ChangeGrip(1.0f);
+            UIManager.instance.ChangeGrip(1.0f, false);
         }
 
         // Update is called once per frame

@@ -49,6 +49,27 @@ namespace Game {
         }
     }
 
+    public class UITextFlash : MonoBehaviour {
+        private const float flashDur = 2.0f;
+        private const float restAlpha = 0.5f;
+        private float flashTime = 0.0f;
+        private Text text;
+        void Start() {
+            text = GetComponent<Text>();
+        }
+
+        // Full strength when flashed, fading back to the resting alpha so the text stays readable
+        void Update() {
+            Color color = text.color;
+            color.a = restAlpha + (1.0f - restAlpha) * Mathf.Clamp01((flashTime - Time.time) / flashDur);
+            text.color = color;
+        }
+
+        public void Flash() {
+            flashTime = Time.time + flashDur;
+        }
+    }
+
     public class UIManager : MonoBehaviour {
         private const int speedMultiplier = 20;
         // Singleton
