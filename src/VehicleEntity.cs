@@ -470,7 +470,11 @@ public class VehicleEntity : Entity
 
     public bool FireAtTarget(Entity targetEnt)
     {
-        int dir = (int)GetSide(targetEnt);
+        int dir = GetWeaponSide(targetEnt);
+        if (dir < 0)
+        {
+            return false;
+        }
         Weapon curWep = mountedWeapons[dir];
         if (curWep.type == WeaponType.None)
         {
