@@ -277,10 +277,13 @@ public static class Play
             bool mounted = car != null && ui.weaponIcon[i].gameObject.activeSelf
                 && car.mountedWeapons[i].type != WeaponType.None;
             float charge = ui.weaponRecharge[i].GetComponent<Image>().fillAmount;
-            sb.Append("  " + "FRBL"[i] + ": " + (mounted ? car.mountedWeapons[i].weaponName : "-") + " "
-                + charge.ToString("0.00", Inv));
+            // A highlight at full alpha marks the side that bears on the target
+            bool bears = ui.weaponHighlight[i].GetComponent<Image>().color.a >= 1;
+            sb.Append("  " + "FRBL"[i] + (bears ? "*" : "") + ": "
+                + (mounted ? car.mountedWeapons[i].weaponName : "-") + " " + charge.ToString("0.00", Inv));
         }
         sb.AppendLine();
+        Markers(sb);
         sb.AppendLine("hint \"" + ui.hintText.text + "\"");
         if (ui.targetNameText.gameObject.activeSelf)
         {
@@ -288,6 +291,12 @@ public static class Play
             Slider bar = ui.targetHealthBar;
             sb.AppendLine("target " + ui.targetNameText.text + (bar.gameObject.activeSelf
                 ? " health " + Num(bar.value) + "/" + Num(bar.maxValue) : " (out of reach)"));
+        }
+        PlayerVehicleController driver = Driver();
+        if (driver != null)
+        {
+            Transform arc = driver.targetArc;
+            sb.AppendLine("arc " + (arc.gameObject.activeSelf ? Num(arc.eulerAngles.z) : "hidden"));
         }
         if (ui.dialogPickup.gameObject.activeSelf)
         {
@@ -303,6 +312,60 @@ public static class Play
             Vector3 pos = cursor.transform.position;
             sb.AppendLine("cursor (" + Mathf.RoundToInt(pos.x) + "," + Mathf.RoundToInt(pos.y) + ")");
         }
+        Camera camera = Camera.main;
+        GameObject fps = GameObject.Find("FPS");
+        Vector3 eye = camera.transform.position;
+        sb.AppendLine("camera (" + Num(eye.x) + "," + Num(eye.y) + ") size " + Num(camera.orthographicSize)
+            + (fps != null ? "  " + fps.GetComponent<Text>().text : ""));
+        Effects(sb);
+    }
+
+    // The speed markers PlaceMarkers shows, red while the grip is lost
+    static void Markers(StringBuilder sb)
+    {
+        string markers = "";
+        foreach (GameObject obj in Host.Objects)
+        {
+            if (obj.name == "SpeedMarker(Clone)" && obj.activeInHierarchy)
+            {
+                markers += " " + Where(obj) + (obj.GetComponent<SpriteRenderer>().color == Color.red ? " red" : "");
+            }
+        }
+        if (markers != "")
+        {
+            sb.AppendLine("markers" + markers);
+        }
+    }
+
+    // The floating numbers and the effects that live for a time
+    static void Effects(StringBuilder sb)
+    {
+        string effects = "";
+        foreach (GameObject obj in Host.Objects)
+        {
+            if (!obj.activeInHierarchy)
+            {
+                continue;
+            }
+            if (obj.GetComponent<FloatingText>() != null)
+            {
+                effects += "  \"" + obj.GetComponentInChildren<Text>().text + "\" " + Where(obj);
+            }
+            else if (obj.GetComponent<Lifetime>() != null)
+            {
+                effects += "  " + obj.name.Replace("(Clone)", "") + " " + Where(obj);
+            }
+        }
+        if (effects != "")
+        {
+            sb.AppendLine("effects" + effects);
+        }
+    }
+
+    static string Where(GameObject obj)
+    {
+        ProD.Address tile = World.TileXY(obj.transform.position);
+        return "(" + tile.x + "," + tile.y + ")";
     }
 
     static Entity Player()
