@@ -292,7 +292,7 @@ public static class Play
             sb.AppendLine("target " + ui.targetNameText.text + (bar.gameObject.activeSelf
                 ? " health " + Num(bar.value) + "/" + Num(bar.maxValue) : " (out of reach)"));
         }
-        PlayerVehicleController driver = Driver();
+        PlayerVehicleController driver = player.GetComponent<PlayerVehicleController>();
         if (driver != null)
         {
             Transform arc = driver.targetArc;
@@ -309,8 +309,7 @@ public static class Play
         GameObject cursor = GameObject.Find("TileCursor");
         if (cursor != null)
         {
-            Vector3 pos = cursor.transform.position;
-            sb.AppendLine("cursor (" + Mathf.RoundToInt(pos.x) + "," + Mathf.RoundToInt(pos.y) + ")");
+            sb.AppendLine("cursor " + Where(cursor));
         }
         Camera camera = Camera.main;
         GameObject fps = GameObject.Find("FPS");
