@@ -537,7 +537,7 @@ public class VehicleEntity : Entity
         dmg = DamageArmor(side, dmg);
         UIManager.instance.UpdateArmor(side, curArmor[side], (float)curArmor[side] / (float)maxArmor[side]);
         // Spawn Bullet Rip armor particle at center of side
-        var impactPos = GetSquareInFront((FaceDirection)side);
+        var impactPos = GetSquareInFront((FaceDirection)(((int)curFacing + side * 2) % 8));
         var worldImpactPos = World.TilePos(impactPos);
         Instantiate(armorHitVFX, Vector3.Lerp(transform.position, worldImpactPos, 0.4f),
             Quaternion.LookRotation((worldImpactPos - transform.position).normalized));
@@ -559,7 +559,7 @@ public class VehicleEntity : Entity
             int side = (int)GetSide(damageSource);
             dmg = DamageArmor(side, dmg);
             UIManager.instance.UpdateArmor(side, curArmor[side], (float)curArmor[side] / (float)maxArmor[side]);
-            var impactPos = GetSquareInFront((FaceDirection)side);
+            var impactPos = GetSquareInFront((FaceDirection)(((int)curFacing + side * 2) % 8));
             var worldImpactPos = World.TilePos(impactPos);
             Instantiate(armorHitVFX, Vector3.Lerp(transform.position, worldImpactPos, 0.4f),
                 Quaternion.LookRotation((worldImpactPos - transform.position).normalized));

@@ -156,6 +156,9 @@ public class JobTests
         Assert.Equal("Zombie", UI.targetNameText.text);
         Assert.True(UI.targetHealthBar.gameObject.activeSelf);
         Assert.Equal(20f, UI.targetHealthBar.value);
+        Spawn("Brute", x + 1, y + 6);
+        Play.Run($"hover {x + 1} {y + 6}");
+        Assert.Equal(40f, UI.targetHealthBar.value);
 
         // At speed 2 an action is half a turn, shorter than the gun's cooldown
         Play.Run($"click {x} {y + 6}");
@@ -306,6 +309,7 @@ public class JobTests
         Play.Run("a");
         Assert.Equal((x, y), At(p));
         Assert.Equal(10, zombie.curHealth);
+        Assert.Equal(10f, UI.targetHealthBar.value);
         Assert.Equal("96", UI.healthText.text);
     }
 

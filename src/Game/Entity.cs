@@ -367,6 +367,7 @@ namespace Game {
 
 		// Damage, death, etc.
 		public virtual void Damage(int dmg, Entity damageSource) {
+			bool wasAlive = curHealth > 0;
 			curHealth -= dmg;
 
 			// The floating number appears only when World.Nearby allows it; health drops either
@@ -384,7 +385,8 @@ namespace Game {
 			// DontRequireReceiver lets pieces without a health display take damage without an
 			// error.
 			SendMessage("UpdateHealth", curHealth, SendMessageOptions.DontRequireReceiver);
-			if (curHealth <= 0) {
+			// Only the hit that takes the health to zero kills; Destroy waits for the frame's end.
+			if (curHealth <= 0 && wasAlive) {
 
 				Die(damageSource);
 			}

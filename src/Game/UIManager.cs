@@ -217,8 +217,8 @@ namespace Game {
                 targetHealthBar.gameObject.SetActive(true);
                 targetNameText.gameObject.SetActive(true);
                 targetNameText.text = selected.archetypeName;
-                targetHealthBar.value = selected.curHealth;
                 targetHealthBar.maxValue = selected.maxHealth;
+                targetHealthBar.value = selected.curHealth;
                 selectObj.gameObject.SetActive(true);
                 selectObj.transform.position = selected.transform.position;
             }
@@ -238,8 +238,8 @@ namespace Game {
                 selectObj.GetComponent<SpriteRenderer>().color = Color.white;
                 targetNameText.color = Color.white;
                 targetHealthBar.gameObject.SetActive(true);
-                targetHealthBar.value = selected.curHealth;
                 targetHealthBar.maxValue = selected.maxHealth;
+                targetHealthBar.value = selected.curHealth;
                 if (index >= 0) {
                     weaponHighlight[index].SetHighlight(true);
                 }

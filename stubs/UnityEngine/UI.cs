@@ -1,7 +1,7 @@
 /*
  * A plain stand-in for part of the Unity engine: the UI components the scripts set (Graphic,
- * Image, Text, Slider). They only hold their values in public fields so that Instantiate copies
- * them; nothing is laid out or drawn, and Slider does not clamp.
+ * Image, Text, Slider). They only hold their values; nothing is laid out or drawn. Slider keeps its
+ * value between minValue and maxValue, and clamps it again when either bound is set.
  */
 namespace UnityEngine.UI
 {
@@ -23,8 +23,12 @@ namespace UnityEngine.UI
 
     public class Slider : Behaviour
     {
-        public float value;
-        public float minValue;
-        public float maxValue = 1f;
+        float m_Value;
+        float m_MinValue;
+        float m_MaxValue = 1f;
+
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); } }
+        public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
+        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
     }
 }
