@@ -63,7 +63,7 @@ public class VehicleEntity : Entity
             if (TurnManager.lerpComplete)
             {
                 lerping = false;
-                transform.position = World.TilePos((int)tileX, (int)tileY);
+                transform.position = World.TilePos(tileX, tileY);
                 transform.rotation = Quaternion.Euler(0, 0, toYaw);
                 fromPos = transform.position;
                 fromYaw = toYaw;
@@ -85,7 +85,7 @@ public class VehicleEntity : Entity
         {   // Moving down directly faced square
             curPos = GetSquareInFront(moveFacing);
 
-            moveTurns = 1.0f / (float)speed;
+            moveTurns = 1.0f / speed;
 
             if (!AttemptMoveTo(curPos.x, curPos.y))
             {
@@ -114,15 +114,15 @@ public class VehicleEntity : Entity
                 if (playerTeam)
                 {
                     World.instance.ChangeTileArea(curPos.x, curPos.y);
-                    MasterAudio.PlaySound3DAtTransformAndForget("CarCoast", transform, 1.0f, 1.0f + ((float)speed - 1) * 0.15f);
+                    MasterAudio.PlaySound3DAtTransformAndForget("CarCoast", transform, 1.0f, 1.0f + (speed - 1) * 0.15f);
                 }
             }
         }
         else if (speed < 0)
         {   // Moving up facing backwards
-            curPos = GetSquareBehind((moveFacing));
+            curPos = GetSquareBehind(moveFacing);
 
-            moveTurns = 1.0f / (float)Mathf.Abs(speed);
+            moveTurns = 1.0f / Mathf.Abs(speed);
             if (!AttemptMoveTo(curPos.x, curPos.y))
             {
                 // We ran into something, ram it
@@ -149,7 +149,7 @@ public class VehicleEntity : Entity
                 if (playerTeam)
                 {
                     World.instance.ChangeTileArea(curPos.x, curPos.y);
-                    MasterAudio.PlaySound3DAtTransformAndForget("CarCoast", transform, 1.0f, 1.0f + ((float)-speed - 1) * 0.15f);
+                    MasterAudio.PlaySound3DAtTransformAndForget("CarCoast", transform, 1.0f, 1.0f + (-speed - 1) * 0.15f);
                 }
             }
         }
@@ -250,7 +250,7 @@ public class VehicleEntity : Entity
             }
             else
             {
-                MasterAudio.PlaySound3DAtTransformAndForget("CarAccel", transform, 1.0f, 1.0f + ((float)newSpeed - 1) * 0.15f);
+                MasterAudio.PlaySound3DAtTransformAndForget("CarAccel", transform, 1.0f, 1.0f + (newSpeed - 1) * 0.15f);
             }
 
             if (IsSkidding() && newSpeed > 0)
@@ -270,7 +270,7 @@ public class VehicleEntity : Entity
             }
             else
             {
-                MasterAudio.PlaySound3DAtTransformAndForget("CarAccel", transform, 1.0f, 1.0f + ((float)-newSpeed - 1) * 0.15f);
+                MasterAudio.PlaySound3DAtTransformAndForget("CarAccel", transform, 1.0f, 1.0f + (-newSpeed - 1) * 0.15f);
             }
 
             if (IsSkidding() && newSpeed < 0)

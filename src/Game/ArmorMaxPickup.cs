@@ -25,7 +25,7 @@ namespace Game
                 MasterAudio.PlaySound3DAtTransformAndForget("Powerup", ctrl.transform);
                 ctrl.AddAllArmorMax(armorAddAmt);
                 Entity ent = GetComponent<Entity>();
-                Transform textBox = Instantiate(World.instance.textPrefab, transform.position, Quaternion.identity) as Transform;
+                Transform textBox = Instantiate(World.instance.textPrefab, transform.position, Quaternion.identity);
                 textBox.GetComponent<FloatingText>().SetText("Armor +" + armorAddAmt, Color.blue);
                 if (ent)
                 {

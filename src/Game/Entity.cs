@@ -373,7 +373,7 @@ namespace Game {
 			// The floating number appears only when World.Nearby allows it; health drops either
 			// way.
 			if (World.Nearby(this)) {
-				Transform instantTextPref = Instantiate(World.instance.textPrefab, transform.position, Quaternion.identity) as Transform;
+				Transform instantTextPref = Instantiate(World.instance.textPrefab, transform.position, Quaternion.identity);
 				instantTextPref.GetComponent<FloatingText>().SetText(dmg.ToString(), Color.red);
 			}
 
@@ -400,7 +400,7 @@ namespace Game {
 
 			// deathspawn like explosions etc.
 			if (deathSpawn != null && World.Nearby(this)) {
-				Transform explSpawn = Instantiate(deathSpawn, transform.position, Quaternion.identity) as Transform;
+				Instantiate(deathSpawn, transform.position, Quaternion.identity);
 			}
 
 			// Clearing blocking first lets the tile stop counting this piece as blocking.

@@ -42,10 +42,10 @@ namespace Game {
 					// Each SetLocation registers the new entity on its cell, so the next search
 					// picks a different cell.
 					newAddress = World.instance.FindNearestEmptyCell(curLoc);
-					newEnt = Instantiate(dropList[Random.Range(0,dropList.Length)], this.transform.position, Quaternion.identity) as Entity;
+					newEnt = Instantiate(dropList[Random.Range(0,dropList.Length)], this.transform.position, Quaternion.identity);
 					newEnt.SetLocation(newAddress.x, newAddress.y);
 					if (spawnVFX != null) {
-						Transform instantSpawnVFX = Instantiate(spawnVFX, World.TilePos(newAddress), Quaternion.identity) as Transform;
+						Instantiate(spawnVFX, World.TilePos(newAddress), Quaternion.identity);
 					}
 				}
 			}
@@ -54,10 +54,10 @@ namespace Game {
 
 			if (Random.Range(0.0f,1.0f) <= weaponDropChance && World.instance) {
 				newAddress = World.instance.FindNearestEmptyCell(curLoc);
-				newEnt = Instantiate(ChallengeManager.instance.GetWeaponPrefab(), this.transform.position, Quaternion.identity) as Entity;
+				newEnt = Instantiate(ChallengeManager.instance.GetWeaponPrefab(), this.transform.position, Quaternion.identity);
 				newEnt.SetLocation(newAddress.x, newAddress.y);
 				if (spawnVFX != null) {
-					Transform instantSpawnVFX = Instantiate(spawnVFX, World.TilePos(newAddress), Quaternion.identity) as Transform;
+					Instantiate(spawnVFX, World.TilePos(newAddress), Quaternion.identity);
 				}
 			}
 		}

@@ -57,9 +57,6 @@ namespace Game
 		public static void Generate(){
 			EraseAndFill();
 
-			int sectorsX = (World.sizeX - 2) / sectorSize;
-			int sectorsY = (World.sizeY - 2) / sectorSize;
-
 			for(int i=0;i<rubbleAmt;i++){
 				FillRandom(TileTypes.Rubble);
 			}

@@ -141,7 +141,7 @@ namespace Game
         {
             UpdateHealth(Mathf.Clamp(thisEnt.curHealth + addAmt, 0, thisEnt.maxHealth));
 
-            Transform textBox = Instantiate(World.instance.textPrefab, transform.position, Quaternion.identity) as Transform;
+            Transform textBox = Instantiate(World.instance.textPrefab, transform.position, Quaternion.identity);
             textBox.GetComponent<FloatingText>().SetText("+" + addAmt, Color.green);
         }
 

@@ -38,8 +38,7 @@ namespace Game
         {
 
             float scale = scaleBase + scaleDelta * Mathf.Sin(Time.time * scaleRate);
-            Vector3 woo = new Vector3(scale, scale, scale);
-            transform.localScale = woo;
+            transform.localScale = new Vector3(scale, scale, scale);
 
             if(TurnManager.IsWorldReady() && TurnManager.worldTurn > curTurn)
             {
@@ -102,14 +101,14 @@ namespace Game
                 }
             }
 
-            Entity trailEnt = Instantiate(trailPrefab, transform.position, Quaternion.identity) as Entity;
+            Instantiate(trailPrefab, transform.position, Quaternion.identity);
             thisEnt.LerpToLocation(x, y);
             return true;
         }
 
         void Impact()
         {
-            Transform impactTrail = Instantiate(impactVFX, transform.position, Quaternion.identity) as Transform;
+            Transform impactTrail = Instantiate(impactVFX, transform.position, Quaternion.identity);
             MasterAudio.PlaySound3DAtTransformAndForget("Explosion", impactTrail.transform);
             Destroy(gameObject);
         }

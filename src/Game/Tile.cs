@@ -47,7 +47,7 @@ namespace Game
 			{
 				matNum = UnityEngine.Random.Range(0, World.instance.cellTypes[cellType].mats.Length);
 			}
-			GameObject instance = Object.Instantiate(World.instance.quadPrefab, tilePos + posFloor, rotFloor) as GameObject;
+			GameObject instance = Object.Instantiate(World.instance.quadPrefab, tilePos + posFloor, rotFloor);
 			if (exploded)
 			{
 				instance.GetComponent<MeshRenderer>().material = World.instance.cellTypes[(int)World.instance.destroyedCellType].mats[0];

@@ -64,7 +64,7 @@ namespace Game
                     {
                         // Example: damage 7 with damageMult 1.5 gives 10.5, which the cast
                         // truncates to 10.
-                        ent.Damage((int)((float)damage * damageMult), thisEnt);
+                        ent.Damage((int)(damage * damageMult), thisEnt);
                         if (attackTargetVFX != null && World.Nearby(thisEnt))
                         {
                             GameObject.Instantiate(attackTargetVFX, ent.transform.position, Quaternion.identity);

@@ -177,7 +177,7 @@ namespace Game
             {
                 return false;
             }
-            Entity ent = Instantiate(prefab, TilePos(x, y), Quaternion.identity) as Entity;
+            Entity ent = Instantiate(prefab, TilePos(x, y), Quaternion.identity);
             ent.SetLocation(x, y);
             enemyPopulation++;
             return true;
