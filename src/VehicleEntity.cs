@@ -105,7 +105,7 @@ public class VehicleEntity : Entity
                     {
                         World.instance.ChangeTileArea(curPos.x, curPos.y);
                     }
-                    Damage((int)(speed * 3), World.TilePos(curPos));
+                    Damage((int)(speed * selfRamDamagePerSpeed), World.TilePos(curPos));
                 }
             }
             else
@@ -140,7 +140,7 @@ public class VehicleEntity : Entity
                     {
                         World.instance.ChangeTileArea(curPos.x, curPos.y);
                     }
-                    Damage((int)(-speed * 3), World.TilePos(curPos));
+                    Damage((int)(-speed * selfRamDamagePerSpeed), World.TilePos(curPos));
                 }
             }
             else
@@ -186,7 +186,7 @@ public class VehicleEntity : Entity
             {
                 MasterAudio.PlaySound3DAtTransformAndForget("TireSqueal", transform);
             }
-            TurnManager.PlayerAdvanceTurn(moveTurns, (int)Mathf.Clamp(Mathf.Abs(speed), 1, 5));
+            TurnManager.PlayerAdvanceTurn(moveTurns, (int)Mathf.Clamp(Mathf.Abs(speed), 1, maxSpeed));
         }
     }
 
@@ -307,7 +307,7 @@ public class VehicleEntity : Entity
 
     public Address GetSquareBehind(int locX, int locY, FaceDirection facing)
     {
-        return GetSquareInFront(locX, locY, (FaceDirection)(((int)facing + 4) % 8));
+        return GetSquareInFront(locX, locY, (FaceDirection)(((int)facing + 4) % (int)FaceDirection.NUM_DIRS));
     }
 
     /// <summary>
@@ -537,7 +537,7 @@ public class VehicleEntity : Entity
         dmg = DamageArmor(side, dmg);
         UIManager.instance.UpdateArmor(side, curArmor[side], (float)curArmor[side] / (float)maxArmor[side]);
         // Spawn Bullet Rip armor particle at center of side
-        var impactPos = GetSquareInFront((FaceDirection)(((int)curFacing + side * 2) % 8));
+        var impactPos = GetSquareInFront((FaceDirection)(((int)curFacing + side * 2) % (int)FaceDirection.NUM_DIRS));
         var worldImpactPos = World.TilePos(impactPos);
         Instantiate(armorHitVFX, Vector3.Lerp(transform.position, worldImpactPos, 0.4f),
             Quaternion.LookRotation((worldImpactPos - transform.position).normalized));
@@ -559,7 +559,7 @@ public class VehicleEntity : Entity
             int side = (int)GetSide(damageSource);
             dmg = DamageArmor(side, dmg);
             UIManager.instance.UpdateArmor(side, curArmor[side], (float)curArmor[side] / (float)maxArmor[side]);
-            var impactPos = GetSquareInFront((FaceDirection)(((int)curFacing + side * 2) % 8));
+            var impactPos = GetSquareInFront((FaceDirection)(((int)curFacing + side * 2) % (int)FaceDirection.NUM_DIRS));
             var worldImpactPos = World.TilePos(impactPos);
             Instantiate(armorHitVFX, Vector3.Lerp(transform.position, worldImpactPos, 0.4f),
                 Quaternion.LookRotation((worldImpactPos - transform.position).normalized));

@@ -42,7 +42,7 @@ namespace Game
                 World.instance.PopulateTileArea(thisEnt.tileX, thisEnt.tileY);
 
                 UIManager.instance.ChangeSpeed(0.0f);
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < (int)VehicleSide.NUM_SIDES; i++)
                 {
                     UIManager.instance.UpdateArmor(i, thisVehicle.curArmor[i], thisVehicle.curArmor[i] / (float)thisVehicle.maxArmor[i]);
                     UIManager.instance.SetupWeapon(i, thisVehicle.mountedWeapons[i]);
@@ -58,7 +58,7 @@ namespace Game
 
             if (TurnManager.HasPlayerTurnStarted())
             {
-                for(int i = 0; i < 4; i++)
+                for(int i = 0; i < (int)VehicleSide.NUM_SIDES; i++)
                 {
                     UIManager.instance.UpdateWeapon(i, thisVehicle.mountedWeapons[i].GetReadyFrac());
                 }
@@ -305,7 +305,7 @@ namespace Game
 
         public void AddAllArmor(int addAmt)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)VehicleSide.NUM_SIDES; i++)
             {
                 thisVehicle.AddArmor(i, addAmt);
                 UIManager.instance.UpdateArmor(i, thisVehicle.curArmor[i], thisVehicle.curArmor[i] / (float)thisVehicle.maxArmor[i]);
@@ -314,7 +314,7 @@ namespace Game
 
         public void AddAllArmorMax(int addAmt)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)VehicleSide.NUM_SIDES; i++)
             {
                 thisVehicle.AddArmorMax(i, addAmt);
                 UIManager.instance.UpdateArmor(i, thisVehicle.curArmor[i], thisVehicle.curArmor[i] / (float)thisVehicle.maxArmor[i]);

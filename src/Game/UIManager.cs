@@ -258,7 +258,7 @@ namespace Game {
             targetHealthBar.gameObject.SetActive(false);
             targetNameText.gameObject.SetActive(false);
             selectObj.gameObject.SetActive(false);
-            for (int i = 0; i < 4; ++i) {
+            for (int i = 0; i < (int)VehicleSide.NUM_SIDES; ++i) {
                 weaponHighlight[i].SetHighlight(false);
             }
         }
