@@ -78,24 +78,24 @@ public class VehicleEntity : Entity
 
     void UpdateVehicle()
     {   // Real update function
-        Address curPos;
+        Address nextPos;
         float moveTurns = 1;
         // First move, then turn-check first
         if (speed > 0)
         {   // Moving down directly faced square
-            curPos = GetSquareInFront(moveFacing);
+            nextPos = GetSquareInFront(moveFacing);
 
             moveTurns = 1.0f / speed;
 
-            if (!AttemptMoveTo(curPos.x, curPos.y))
+            if (!AttemptMoveTo(nextPos.x, nextPos.y))
             {
                 // We ran into something, ram it
-                ramWeapon.AttackTile(curPos.x, curPos.y, (speed + 1)); // Handle operating on walls in the tilestack, or ent
+                ramWeapon.AttackTile(nextPos.x, nextPos.y, (speed + 1)); // Handle operating on walls in the tilestack, or ent
                 
-                if (!AttemptMoveTo(curPos.x, curPos.y))
+                if (!AttemptMoveTo(nextPos.x, nextPos.y))
                 {
                     // Crash damage on ram and skidding!
-                    Damage((int)(speed * selfCrashDamagePerSpeed), World.TilePos(curPos));
+                    Damage((int)(speed * selfCrashDamagePerSpeed), World.TilePos(nextPos));
                     ChangeSpeed(0);
                     MasterAudio.PlaySound3DAtTransformAndForget("CarCrash", transform);
                 }
@@ -103,9 +103,9 @@ public class VehicleEntity : Entity
                 {   // We did it, damage it
                     if (playerTeam)
                     {
-                        World.instance.ChangeTileArea(curPos.x, curPos.y);
+                        World.instance.ChangeTileArea(nextPos.x, nextPos.y);
                     }
-                    Damage((int)(speed * selfRamDamagePerSpeed), World.TilePos(curPos));
+                    Damage((int)(speed * selfRamDamagePerSpeed), World.TilePos(nextPos));
                 }
             }
             else
@@ -113,24 +113,24 @@ public class VehicleEntity : Entity
                 // Update UI for all ents, don't change World tile info if enemy on our side
                 if (playerTeam)
                 {
-                    World.instance.ChangeTileArea(curPos.x, curPos.y);
+                    World.instance.ChangeTileArea(nextPos.x, nextPos.y);
                     MasterAudio.PlaySound3DAtTransformAndForget("CarCoast", transform, 1.0f, 1.0f + (speed - 1) * 0.15f);
                 }
             }
         }
         else if (speed < 0)
         {   // Moving up facing backwards
-            curPos = GetSquareBehind(moveFacing);
+            nextPos = GetSquareBehind(moveFacing);
 
             moveTurns = 1.0f / Mathf.Abs(speed);
-            if (!AttemptMoveTo(curPos.x, curPos.y))
+            if (!AttemptMoveTo(nextPos.x, nextPos.y))
             {
                 // We ran into something, ram it
-                ramWeapon.AttackTile(curPos.x, curPos.y, -speed + 1); // Handle operating on walls in the tilestack, or ent
-                if (!AttemptMoveTo(curPos.x, curPos.y))
+                ramWeapon.AttackTile(nextPos.x, nextPos.y, -speed + 1); // Handle operating on walls in the tilestack, or ent
+                if (!AttemptMoveTo(nextPos.x, nextPos.y))
                 {
                     // Crash damage on ram and skidding!
-                    Damage((int)(-speed * selfCrashDamagePerSpeed), World.TilePos(curPos));
+                    Damage((int)(-speed * selfCrashDamagePerSpeed), World.TilePos(nextPos));
                     ChangeSpeed(0);
                     MasterAudio.PlaySound3DAtTransformAndForget("CarCrash", transform);
                 }
@@ -138,9 +138,9 @@ public class VehicleEntity : Entity
                 {   // We did it, damage it
                     if (playerTeam)
                     {
-                        World.instance.ChangeTileArea(curPos.x, curPos.y);
+                        World.instance.ChangeTileArea(nextPos.x, nextPos.y);
                     }
-                    Damage((int)(-speed * selfRamDamagePerSpeed), World.TilePos(curPos));
+                    Damage((int)(-speed * selfRamDamagePerSpeed), World.TilePos(nextPos));
                 }
             }
             else
@@ -148,7 +148,7 @@ public class VehicleEntity : Entity
                 // Update UI for all ents, don't change World tile info if enemy on our side
                 if (playerTeam)
                 {
-                    World.instance.ChangeTileArea(curPos.x, curPos.y);
+                    World.instance.ChangeTileArea(nextPos.x, nextPos.y);
                     MasterAudio.PlaySound3DAtTransformAndForget("CarCoast", transform, 1.0f, 1.0f + (-speed - 1) * 0.15f);
                 }
             }
@@ -443,13 +443,13 @@ public class VehicleEntity : Entity
 
     public bool CanIFireAtTarget(Entity targetEnt)
     {
-        int dir = GetWeaponSide(targetEnt);
-        if (dir < 0)
+        int side = GetWeaponSide(targetEnt);
+        if (side < 0)
         {
             return false;
         }
 
-        Weapon curWep = mountedWeapons[dir];
+        Weapon curWep = mountedWeapons[side];
         if (curWep.type == WeaponType.None)
         {
             return false;
@@ -470,12 +470,12 @@ public class VehicleEntity : Entity
 
     public bool FireAtTarget(Entity targetEnt)
     {
-        int dir = GetWeaponSide(targetEnt);
-        if (dir < 0)
+        int side = GetWeaponSide(targetEnt);
+        if (side < 0)
         {
             return false;
         }
-        Weapon curWep = mountedWeapons[dir];
+        Weapon curWep = mountedWeapons[side];
         if (curWep.type == WeaponType.None)
         {
             return false;
@@ -491,7 +491,7 @@ public class VehicleEntity : Entity
             return false;
         }
         
-        UIManager.instance.FlashWeapon(dir);
+        UIManager.instance.FlashWeapon(side);
         curWep.RangeAttackTarget(targetEnt);
         return true;
     }

@@ -224,7 +224,7 @@ namespace Game {
 			int dirY = y-tileY;
 			int newX = tileX;
 			int newY = tileY;
-			int tmp = 1;
+			int sideStep = 1;
 			
 			if (Mathf.Abs(dirY) > Mathf.Abs(dirX)) {
 				
@@ -243,17 +243,17 @@ namespace Game {
 				
 				// Move best diagonal direction
 				if (dirX < 0) {
-					tmp = -1;
+					sideStep = -1;
 				}
 				
-				newX = tileX + tmp;
+				newX = tileX + sideStep;
 				newY = tileY;
 				
 				if (AttemptMoveTo(newX, newY)) {
 					return 2;
 				}
 				
-				newX = tileX - tmp;
+				newX = tileX - sideStep;
 				
 				if (AttemptMoveTo(newX, newY)) {
 					return 1;
@@ -276,17 +276,17 @@ namespace Game {
 				
 				// Move best diagonal direction
 				if (dirY < 0) {
-					tmp = -1;
+					sideStep = -1;
 				}
 				
 				newX = tileX;
-				newY = tileY + tmp;
+				newY = tileY + sideStep;
 				
 				if (AttemptMoveTo(newX, newY)) {
 					return 2;
 				}
 				
-				newY = tileY - tmp;
+				newY = tileY - sideStep;
 				
 				if (AttemptMoveTo(newX, newY)) {
 					return 1;

@@ -77,41 +77,41 @@ namespace Game
                 {
                     float hAxis = Input.GetAxis("Horizontal");
                     float vAxis = Input.GetAxis("Vertical");
-                    int dirX = thisEnt.tileX;
-                    int dirY = thisEnt.tileY;
+                    int newX = thisEnt.tileX;
+                    int newY = thisEnt.tileY;
 
                     if (hAxis > 0)
                     {
-                        dirX++;
+                        newX++;
                         action = moveAction.East;
                     }
                     else if (hAxis < 0)
                     {
-                        dirX--;
+                        newX--;
                         action = moveAction.West;
                     }
                     else if (vAxis > 0)
                     {
-                        dirY++;
+                        newY++;
                         action = moveAction.North;
                     }
                     else if (vAxis < 0)
                     {
-                        dirY--;
+                        newY--;
                         action = moveAction.South;
                     }
 
                     if (action != moveAction.None)
                     {
-                        if (thisEnt.AttemptMoveTo(dirX, dirY))
+                        if (thisEnt.AttemptMoveTo(newX, newY))
                         {
-                            World.instance.ChangeTileArea(dirX, dirY);
+                            World.instance.ChangeTileArea(newX, newY);
                             MasterAudio.PlaySound3DAtTransformAndForget("Step", transform);
                         }
                         else
                         {
                             // Was blocked. Attack anything there.
-                            weapon.AttackTile(dirX, dirY, 1);
+                            weapon.AttackTile(newX, newY, 1);
                         }
                     }
                 }
