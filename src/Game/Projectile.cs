@@ -108,8 +108,8 @@ namespace Game
 
         void Impact()
         {
-            Transform impactTrail = Instantiate(impactVFX, transform.position, Quaternion.identity);
-            MasterAudio.PlaySound3DAtTransformAndForget("Explosion", impactTrail.transform);
+            Transform impactEffect = Instantiate(impactVFX, transform.position, Quaternion.identity);
+            MasterAudio.PlaySound3DAtTransformAndForget("Explosion", impactEffect.transform);
             Destroy(gameObject);
         }
     }
